@@ -1,0 +1,8 @@
+namespace DRATEREX.Avg
+{
+    public class FlowCtrl
+    {
+        public string startPageData = null;
+        public string chapterName = null;
+    }
+}
