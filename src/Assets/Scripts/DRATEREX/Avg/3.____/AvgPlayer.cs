@@ -56,7 +56,7 @@ namespace DRATEREX.Avg
             }
         }
         
-        public void PlayStory(int index)
+        public void PlayStory(int index = 0)
         {
             AssetUtil.LoadStoryData(out storyData);
             this.RestartStory(index);

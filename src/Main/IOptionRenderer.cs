@@ -1,0 +1,7 @@
+namespace DRATEREX.Avg
+{
+    public interface IOptionRenderer
+    {
+        void SetData(OptionData data);
+    }
+}
