@@ -141,15 +141,17 @@ namespace DRATEREX.Avg
         public bool ReadFromFormat(string str)
         {
             string[] parts = str.Split(" ");
-            if (parts.Length != 3)
+            //"+"之外的类型是两个词，如 "set float"
+            int typeLength = parts.Length > 1 && parts[1] == "+" ? 1 : 2;
+            if (parts.Length != typeLength + 2)
             {
                 Debug.LogError($"OptionResult format error : {str}");
                 return false;
             }
 
             key = parts[0];
-            type = parts[1];
-            value = parts[2];
+            type = string.Join(" ", parts, 1, typeLength);
+            value = parts[typeLength + 1];
             return true;
         }
     }

@@ -42,16 +42,17 @@ namespace DRATEREX.Avg
         private StoryNodeData currentNode = null;
         private StoryData storyData = null;
 
-        public IEnumerator CorTellStory(StoryData _storyData,int index)
+        public IEnumerator CorTellStory(StoryData _storyData,int index, PlayerData playerData)
         {
             storyData = _storyData;
-            Init(index);
+            Init(index, playerData);
             yield return CorInitView();
             while (currentNode != null)
             {
                 yield return CorPlayStoryNode(currentNode);
             }
             yield return CorEndGame();
+            onPlayToEnd?.Invoke();
         }
 
         protected virtual IEnumerator CorInitView()
@@ -59,11 +60,11 @@ namespace DRATEREX.Avg
             yield break;
         }
 
-        private void Init(int index)
+        private void Init(int index, PlayerData playerData)
         {
             Debug.Log("Init:"+index);
-            floatDic = new Dictionary<string, float>();
-            stringDic = new Dictionary<string, string>();
+            floatDic = playerData.floatDataDic;
+            stringDic = playerData.stringDataDic;
             storyNodeDataDict = new Dictionary<string, StoryNodeData>();
             currentNode = null;
             for (int j=0;j<storyData.storyNodeDataList.Count;j++)
@@ -119,16 +120,7 @@ namespace DRATEREX.Avg
             if (storyNodeData.type == StoryNodeType.Dialogue)
             {
                 yield return CorPlayDialogue(storyNodeData.dialogueData);
-                int originIndex = storyData.storyNodeDataList.IndexOf(storyNodeData);
-                int nextIndex = originIndex + 1;
-                if (!storyNodeData.isEnd && nextIndex < storyData.storyNodeDataList.Count)
-                {
-                    currentNode = storyData.storyNodeDataList[nextIndex];
-                }
-                else
-                {
-                    currentNode = null;
-                }
+                currentNode = GetNextNode(storyNodeData);
             }
             else if (storyNodeData.type == StoryNodeType.Option)
             {
@@ -139,7 +131,8 @@ namespace DRATEREX.Avg
                     yield return CorToggleDialogueAndPortraitView(true);
                 }
                 ApplyOptionResult(nodeControlData.optionData);
-                currentNode = FindNode(nodeControlData.optionData.assignNextStoryNodeId);
+                string nextId = nodeControlData.optionData.assignNextStoryNodeId;
+                currentNode = string.IsNullOrEmpty(nextId) ? GetNextNode(storyNodeData) : FindNode(nextId);
             }
             else if (storyNodeData.type == StoryNodeType.Jump)
             {
@@ -191,6 +184,16 @@ namespace DRATEREX.Avg
             {
                 Debug.LogError("未知的StoryNodeType "+storyNodeData.type);
             }
+        }
+
+        private StoryNodeData GetNextNode(StoryNodeData storyNodeData)
+        {
+            int nextIndex = storyData.storyNodeDataList.IndexOf(storyNodeData) + 1;
+            if (!storyNodeData.isEnd && nextIndex < storyData.storyNodeDataList.Count)
+            {
+                return storyData.storyNodeDataList[nextIndex];
+            }
+            return null;
         }
 
         private string ReplaceValueForExpression(string expression)

@@ -20,16 +20,27 @@ namespace UnityEngine
         public static IEnumerable<GameObject> Roots => objects.Where(o => o.transform.parent == null && !o.isPrefab).ToArray();
 
         /// <summary>
-        /// Builds a root object with component T and activates it. Every serialized field left null is filled as a
-        /// made scene would hold it: a component gets a child named after the field (a prefab, outside the scene, where
-        /// the name holds "prefab"; a type in subclasses stands for its base type), lists are empty, strings "".
+        /// Builds a root object with component T, lets setup do what the scene's inspector would, and activates it.
+        /// Every serialized field left null is filled as a made scene would hold it: a component gets a child named
+        /// after the field (a prefab, outside the scene, where the name holds "prefab"; a type in subclasses stands
+        /// for its base type), lists are empty, strings "".
         /// </summary>
-        public static T Load<T>(params Type[] subclasses) where T : Component
+        public static T Load<T>(Action<T> setup, params Type[] subclasses) where T : Component
         {
-            var root = new GameObject(typeof(T).Name) { active = false };
-            var component = root.AddComponent<T>();
+            return (T)Create(typeof(T), typeof(T).Name, null, c => setup?.Invoke((T)c), subclasses);
+        }
+
+        /// <summary>
+        /// An object of that name under parent, with a component of that type filled as Load fills it.
+        /// </summary>
+        public static Component Create(Type type, string name, Transform parent, Action<Component> setup = null, params Type[] subclasses)
+        {
+            var gameObject = new GameObject(name) { active = false };
+            gameObject.transform.Reparent(parent);
+            Component component = gameObject.AddComponent(type);
             Fill(component, subclasses);
-            root.SetActive(true);
+            setup?.Invoke(component);
+            gameObject.SetActive(true);
             return component;
         }
 

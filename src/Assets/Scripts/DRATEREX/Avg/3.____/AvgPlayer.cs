@@ -70,7 +70,7 @@ namespace DRATEREX.Avg
             }
             storyTeller.StopAll();
             playerData = storyData.originPlayerData.Clone();
-            tellStoryCor = StartCoroutine(storyTeller.CorTellStory(storyData, index));
+            tellStoryCor = StartCoroutine(storyTeller.CorTellStory(storyData, index, playerData));
         }
     }
 }
