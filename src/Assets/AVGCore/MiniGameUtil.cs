@@ -394,7 +394,7 @@ namespace DRATEREX.OverSea
         {
             try
             {
-                return (string)jo[key];
+                return (string)jo[key] ?? defaultValue;
             }
             catch (Exception)
             {

@@ -123,7 +123,7 @@ namespace DRATEREX.OverSea
         {
             while (time > 0)
             {
-                time -= Time.deltaTime * Time.timeScale * timeScale;
+                time -= Time.deltaTime * timeScale;
                 yield return null;
             }
         }
