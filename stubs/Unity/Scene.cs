@@ -25,7 +25,7 @@ namespace UnityEngine
         /// after the field (a prefab, outside the scene, where the name holds "prefab"; a type in subclasses stands
         /// for its base type), lists are empty, strings "".
         /// </summary>
-        public static T Load<T>(Action<T> setup, params Type[] subclasses) where T : Component
+        public static T Load<T>(Action<T> setup = null, params Type[] subclasses) where T : Component
         {
             return (T)Create(typeof(T), typeof(T).Name, null, c => setup?.Invoke((T)c), subclasses);
         }
