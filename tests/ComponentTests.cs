@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using AvgHost;
 using DG.Tweening;
 using DRATEREX.Avg;
 using DRATEREX.MiniGame;
@@ -28,14 +29,9 @@ namespace Avg.Tests
             runner = new GameObject("runner").AddComponent<Button>();
         }
 
-        private static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, Any).GetValue(owner);
-        }
-
         private static AudioSource Source(SoundPlayer player, string name)
         {
-            return Get<AudioSource>(player, "audioSource_" + name);
+            return Starts.Get<AudioSource>(player, "audioSource_" + name);
         }
 
         private void Start(IEnumerator routine)
@@ -204,8 +200,8 @@ namespace Avg.Tests
         public void UGUITweenHelperRewindCopiesStartPos()
         {
             var helper = Scene.Load<UGUITweenHelper>();
-            var start = Get<RectTransform>(helper, "startPos");
-            var target = Get<RectTransform>(helper, "target");
+            var start = Starts.Get<RectTransform>(helper, "startPos");
+            var target = Starts.Get<RectTransform>(helper, "target");
             start.localPosition = start.localEulerAngles = new Vector3(5, 6, 7);
             start.sizeDelta = new Vector2(50, 60);
             helper.Rewind();
