@@ -488,6 +488,7 @@ namespace DRATEREX.OverSea
         static void CmdOpenDirectory(object obj)
         {
             System.Diagnostics.Process pro = new System.Diagnostics.Process();
+            pro.StartInfo = new System.Diagnostics.ProcessStartInfo("/bin/sh", new[] { shPath, (string)obj });
             pro.StartInfo.UseShellExecute = false;
             pro.StartInfo.RedirectStandardInput = true;
             pro.StartInfo.RedirectStandardOutput = true;

@@ -307,7 +307,7 @@ namespace DRATEREX.Avg
 
         private void OpenProjectDir()
         {
-            Process.Start(AssetUtil.ProjectPath).Close();
+            MiniGameUtil.OpenDirectory(AssetUtil.ProjectPath);
         }
 
         private void PlayStoryFromCurrent()

@@ -57,6 +57,22 @@ namespace DRATEREX.Avg
                 }
                 data.floatDataDic.Add(floatData.key, floatData.floatValue);
             }
+            data.stringDataDic.Clear();
+            for (int i = 0; i < stringDataList.Count; i++)
+            {
+                var stringData = stringDataList[i];
+                if (string.IsNullOrEmpty(stringData.key))
+                {
+                    Debug.LogError($"[{stringData.index}]stringData key is null");
+                    continue;
+                }
+                if (data.stringDataDic.ContainsKey(stringData.key))
+                {
+                    Debug.LogError($"stringData key[{stringData.index}]'{stringData.key}' is exist!");
+                    continue;
+                }
+                data.stringDataDic.Add(stringData.key, stringData.strValue);
+            }
             Hide();
         }
 
