@@ -294,7 +294,7 @@ namespace DRATEREX.Avg
                     }
 
                     var newPath = paths[0];
-                    if (!newPath.StartsWith(AssetUtil.ProjectFolderPath))
+                    if (!newPath.StartsWith(AssetUtil.ProjectFolderPath + "/"))
                     {
                         return;
                     }

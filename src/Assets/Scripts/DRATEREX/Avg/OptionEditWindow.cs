@@ -62,6 +62,10 @@ namespace DRATEREX.Avg
             AssetUtil.OpenFileAndSelectPic(AssetUtil.RolePath,
                 (isSuc, texture2D, path) =>
                 {
+                    if (!isSuc)
+                    {
+                        return;
+                    }
                     data.optionRolePath = path;
                     rolePortraitView.SetData(texture2D);
                 },
