@@ -294,7 +294,7 @@ namespace DRATEREX.Avg
                     }
 
                     var newPath = paths[0];
-                    if (!newPath.StartsWith(AssetUtil.ProjectFolderPath))
+                    if (!newPath.StartsWith(AssetUtil.ProjectFolderPath + "/"))
                     {
                         return;
                     }
@@ -307,7 +307,7 @@ namespace DRATEREX.Avg
 
         private void OpenProjectDir()
         {
-            Process.Start(AssetUtil.ProjectPath).Close();
+            MiniGameUtil.OpenDirectory(AssetUtil.ProjectPath);
         }
 
         private void PlayStoryFromCurrent()
