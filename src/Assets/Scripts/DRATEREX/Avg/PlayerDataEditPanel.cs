@@ -41,39 +41,29 @@ namespace DRATEREX.Avg
 
         private void OnClose()
         {
-            data.floatDataDic.Clear();
-            for (int i = 0; i < floatDataList.Count; i++)
-            {
-                var floatData = floatDataList[i];
-                if (string.IsNullOrEmpty(floatData.key))
-                {
-                    Debug.LogError($"[{floatData.index}]floatData key is null");
-                    continue;
-                }
-                if (data.floatDataDic.ContainsKey(floatData.key))
-                {
-                    Debug.LogError($"floatData key[{floatData.index}]'{floatData.key}' is exist!");
-                    continue;
-                }
-                data.floatDataDic.Add(floatData.key, floatData.floatValue);
-            }
-            data.stringDataDic.Clear();
-            for (int i = 0; i < stringDataList.Count; i++)
-            {
-                var stringData = stringDataList[i];
-                if (string.IsNullOrEmpty(stringData.key))
-                {
-                    Debug.LogError($"[{stringData.index}]stringData key is null");
-                    continue;
-                }
-                if (data.stringDataDic.ContainsKey(stringData.key))
-                {
-                    Debug.LogError($"stringData key[{stringData.index}]'{stringData.key}' is exist!");
-                    continue;
-                }
-                data.stringDataDic.Add(stringData.key, stringData.strValue);
-            }
+            SaveData(floatDataList, data.floatDataDic, editData => editData.floatValue, "floatData");
+            SaveData(stringDataList, data.stringDataDic, editData => editData.strValue, "stringData");
             Hide();
+        }
+
+        private void SaveData<T>(List<PlayerDataEditData> editDataList, Dictionary<string, T> dataDic, System.Func<PlayerDataEditData, T> getValue, string dataName)
+        {
+            dataDic.Clear();
+            for (int i = 0; i < editDataList.Count; i++)
+            {
+                var editData = editDataList[i];
+                if (string.IsNullOrEmpty(editData.key))
+                {
+                    Debug.LogError($"[{editData.index}]{dataName} key is null");
+                    continue;
+                }
+                if (dataDic.ContainsKey(editData.key))
+                {
+                    Debug.LogError($"{dataName} key[{editData.index}]'{editData.key}' is exist!");
+                    continue;
+                }
+                dataDic.Add(editData.key, getValue(editData));
+            }
         }
 
         private void OnAddFloatData()
