@@ -31,12 +31,6 @@ namespace Avg.Tests
             return new StoryNodeData { id = id, type = type, dialogueData = new DialogueData { role = role, text = text }, optionDataList = new List<OptionData>(), jumpData = new JumpData() };
         }
 
-        private void Write(string project, PlayerData origin, params StoryNodeData[] nodes)
-        {
-            AssetUtil.Init(project, false);
-            AssetUtil.SaveStoryData(new StoryData { storyNodeDataList = nodes.ToList(), originPlayerData = origin ?? new PlayerData() });
-        }
-
         private void Open(params StoryNodeData[] nodes)
         {
             Write("Demo", null, nodes);

@@ -48,13 +48,6 @@ namespace Avg.Tests
             return new StoryNodeData { type = StoryNodeType.Jump, jumpData = jumpData };
         }
 
-        private void Write(string project, PlayerData origin, params StoryNodeData[] nodes)
-        {
-            AssetUtil.Init(project);
-            System.IO.Directory.CreateDirectory(AssetUtil.ProjectPath);
-            AssetUtil.SaveStoryData(new StoryData { storyNodeDataList = nodes.ToList(), originPlayerData = origin ?? new PlayerData() });
-        }
-
         private void Play(PlayerData origin, params StoryNodeData[] nodes)
         {
             Write("Demo", origin, nodes);

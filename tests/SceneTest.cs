@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using DRATEREX.Avg;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +43,15 @@ namespace Avg.Tests
         {
             Directory.CreateDirectory(Path.Combine(dataDir, project, folder));
             File.WriteAllBytes(Path.Combine(dataDir, project, folder, file), Png(width, height));
+        }
+
+        /// <summary>
+        /// A project's story file, as the maker saves it.
+        /// </summary>
+        protected static void Write(string project, PlayerData origin, params StoryNodeData[] nodes)
+        {
+            AssetUtil.Init(project, false);
+            AssetUtil.SaveStoryData(new StoryData { storyNodeDataList = nodes.ToList(), originPlayerData = origin ?? new PlayerData() });
         }
 
         /// <summary>

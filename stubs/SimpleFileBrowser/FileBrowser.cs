@@ -7,8 +7,7 @@ namespace SimpleFileBrowser
         public enum PickMode
         {
             Files,
-            Folders,
-            FilesAndFolders
+            Folders
         }
 
         public delegate void OnSuccess(string[] paths);
@@ -18,15 +17,12 @@ namespace SimpleFileBrowser
         private static OnSuccess onSuccess;
         private static OnCancel onCancel;
 
-        public static bool IsOpen { get; private set; }
-
         public static bool ShowLoadDialog(OnSuccess onSuccess, OnCancel onCancel, PickMode pickMode = PickMode.Files,
             bool allowMultiSelection = false, string initialPath = null, string initialFilename = null, string title = "Load",
             string loadButtonText = "Select")
         {
             FileBrowser.onSuccess = onSuccess;
             FileBrowser.onCancel = onCancel;
-            IsOpen = true;
             return true;
         }
 
@@ -54,7 +50,6 @@ namespace SimpleFileBrowser
         {
             onSuccess = null;
             onCancel = null;
-            IsOpen = false;
         }
     }
 }
