@@ -68,7 +68,10 @@ namespace Avg.Tests
             Assert.Equal(StoryNodeType.Option, storyData.storyNodeDataList[0].type);
             Assert.True(storyData.storyNodeDataList[0].isEnd);
             Assert.NotNull(storyData.originPlayerData);
-            Assert.Contains("ERROR: StoryData json parse error", Log(() => new StoryData("{ not json")));
+            StoryData damaged = null;
+            Assert.Contains("ERROR: StoryData json parse error", Log(() => damaged = new StoryData("{\"storyNodeDataList\": [")));
+            Assert.Empty(damaged.storyNodeDataList);
+            Assert.NotNull(damaged.originPlayerData);
         }
 
         [Fact]

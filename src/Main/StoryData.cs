@@ -19,7 +19,7 @@ namespace DRATEREX.Avg
             originPlayerData = new PlayerData();
         }
         
-        public StoryData(string json)
+        public StoryData(string json) : this()
         {
             try
             {
