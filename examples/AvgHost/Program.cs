@@ -232,7 +232,8 @@ namespace AvgHost
                 switch (component)
                 {
                     case Text text:
-                        shows.Add($"\"{text.text}\"");
+                        string color = text.color.ToString();
+                        shows.Add($"\"{text.text}\"" + (color == Color.white.ToString() ? "" : " " + color));
                         break;
                     case InputField input:
                         shows.Add($"[{input.text}]");
@@ -244,7 +245,7 @@ namespace AvgHost
                         shows.Add($"image {(image.texture == null ? "none" : image.texture.name)} alpha {image.color.a:0.##}");
                         break;
                     case Image image:
-                        shows.Add($"image alpha {image.color.a:0.##}");
+                        shows.Add($"image {image.color}");
                         break;
                     case CanvasGroup group:
                         shows.Add($"group alpha {group.alpha:0.##}");
