@@ -101,8 +101,9 @@ namespace Avg.Tests
             player.ResumeBgm();
             Assert.False(bgm.isPlaying || bgm.clip != null);
 
+            AudioSource playing = player.PlayTraceableSound(clip, true).audioSource;
             player.SetMuteBgmAndEffectSound(true);
-            Assert.True(bgm.mute && Source(player, "one_shot").mute && player.PlayTraceableSound(clip, false).audioSource.mute);
+            Assert.True(bgm.mute && Source(player, "one_shot").mute && playing.mute && player.PlayTraceableSound(clip, false).audioSource.mute);
         }
 
         [Fact]

@@ -295,6 +295,8 @@ namespace Avg.Tests
             Click("playerDataEditorBtn");
             Assert.Equal(("玩家初始数据", "3", "calm"), (Get<Text>(panel, "titleText").text, DataValue(true, 0), DataValue(false, 0)));
             EditData(true, 1, "mp", "1.5");
+            EditData(true, 1, "mp", "-");
+            Assert.Equal("1.5", DataValue(true, 1));
             EditData(false, 0, "mood", "dull");
             EditData(false, 1, "name", "Ann");
             EditData(false, 2, "", "x");

@@ -104,8 +104,10 @@ namespace Avg.Tests
             Assert.Equal((1f, 1f), (leftGroup.alpha, background.color.a));
             Scene.Run(1);
             Assert.Equal("Hello", Text);
+            Texture sky = background.texture;
             Next();
             Assert.Equal("Bye", Text);
+            Assert.True(sky == null);
         }
 
         [Fact]
@@ -148,6 +150,17 @@ namespace Avg.Tests
             string log = Log(() => Assert.Equal("B", PlayJump(origin, "mp > 1", "a", "hp >", "a", "hp = 3", "b")));
             Assert.Contains("ERROR: 表达式解析错误,跳转失败 expression=mp > 1", log);
             Assert.Contains("ERROR: 表达式解析错误,跳转失败 expression=hp >", log);
+        }
+
+        [Fact]
+        public void P3ResultsAndJumpsReadNumbersAndNamesWhateverTheCultureOrTheNamesOrder()
+        {
+            var origin = new PlayerData();
+            origin.floatDataDic["hp"] = 1;
+            origin.floatDataDic["hpMax"] = 10;
+            Play(origin, Option(Choice("Up", null, "hp + 1.5")), Jump("d", "hpMax > 5 and hp = 2.5", "b"), Dialogue("B", "b"), Dialogue("D", "d"));
+            Choose(0);
+            Assert.Equal(("B", 2.5f), (Text, player.playerData.floatDataDic["hp"]));
         }
 
         [Fact]
@@ -240,6 +253,21 @@ namespace Avg.Tests
             Next();
             Scene.Run(2.5f);
             Assert.Equal((true, false), (startPage.gameObject.activeSelf, player.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void G1TheStartPageTellsItsThreeButtonsApart()
+        {
+            var game = (GameManager)Starts.Load("game", dataDir, "");
+            var startPage = Starts.Get<StartPage>(game, "startPage");
+            Scene.Step();
+            foreach (string choice in new[] { "enterStreet", "checkLab", "unlockCharacter" })
+            {
+                var flowCtrl = new FlowCtrl();
+                startPage.StartCoroutine(startPage.CorFlowCtrl(flowCtrl));
+                Starts.Get<MaskButton>(startPage, choice + "Btn").OnPointerDown(null);
+                Assert.Equal(choice, flowCtrl.startPageData);
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DRATEREX.Avg;
@@ -10,7 +11,7 @@ using Xunit;
 namespace Avg.Tests
 {
     /// <summary>
-    /// Each test gets an empty scene and its own streaming-assets folder.
+    /// Each test gets an empty scene and its own streaming-assets folder, in a culture whose decimal mark is a comma.
     /// </summary>
     public abstract class SceneTest : IDisposable
     {
@@ -21,6 +22,7 @@ namespace Avg.Tests
             Scene.Clear();
             Directory.CreateDirectory(dataDir);
             Application.streamingAssetsPath = dataDir;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
         }
 
         public void Dispose()

@@ -14,6 +14,11 @@ namespace DRATEREX.Avg
 
         public void SetData(Texture2D texture)
         {
+            //换图时释放上一张加载的图
+            if (Target.texture != texture)
+            {
+                Destroy(Target.texture);
+            }
             Target.texture = texture;
             Target.uvRect = new Rect(0, 0, 1, 1);
             if (texture == null || texture.width <= 0 || texture.height <= 0)

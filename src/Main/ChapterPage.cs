@@ -23,6 +23,10 @@ namespace DRATEREX.Avg
         {
             MiniGameUtil.MoveAside(enterBtn.GetComponent<RectTransform>(), Vector2.down * 3f, 0f);
             flowCtrl.chapterName = null;
+            if (curSelect != null)
+            {
+                curSelect.ShowSelect(false);
+            }
             curSelect = null;
             foreach (ChapterBtn chapterBtn in chapterBtnList)
             {

@@ -25,11 +25,11 @@ namespace DRATEREX.Avg
             };
             checkLabBtn.onClick = (button) =>
             {
-                flowCtrl.startPageData = "enterStreet";
+                flowCtrl.startPageData = "checkLab";
             };
             unlockCharacterBtn.onClick = (button) =>
             {
-                flowCtrl.startPageData = "enterStreet";
+                flowCtrl.startPageData = "unlockCharacter";
             };
             while (string.IsNullOrEmpty(flowCtrl.startPageData))
             {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using DRATEREX.OverSea;
 using UnityEngine;
 
@@ -198,9 +200,10 @@ namespace DRATEREX.Avg
 
         private string ReplaceValueForExpression(string expression)
         {
-            foreach (var kv in floatDic)
+            //长的名字先换，免得短名字换掉长名字的一部分
+            foreach (var kv in floatDic.OrderByDescending(kv => kv.Key.Length))
             {
-                expression = expression.Replace(kv.Key, kv.Value.ToString());
+                expression = expression.Replace(kv.Key, kv.Value.ToString(CultureInfo.InvariantCulture));
             }
 
             return expression;
@@ -235,11 +238,11 @@ namespace DRATEREX.Avg
                 string str = result.type.ToLower();
                 if (str == "add float" || str == "+")
                 {
-                    AddFloat(result.key, float.Parse(result.value));
+                    AddFloat(result.key, float.Parse(result.value, CultureInfo.InvariantCulture));
                 }
                 else if (str == "set float")
                 {
-                    SetFloat(result.key, float.Parse(result.value));
+                    SetFloat(result.key, float.Parse(result.value, CultureInfo.InvariantCulture));
                 }
                 else if (str == "set string")
                 {

@@ -11,6 +11,7 @@ using System.Threading;
 using Debug = UnityEngine.Debug;
 using Newtonsoft.Json.Linq;
 using System.Data;
+using System.Text.RegularExpressions;
 
 namespace DRATEREX.OverSea
 {
@@ -488,7 +489,7 @@ namespace DRATEREX.OverSea
         static void CmdOpenDirectory(object obj)
         {
             System.Diagnostics.Process pro = new System.Diagnostics.Process();
-            pro.StartInfo = new System.Diagnostics.ProcessStartInfo("/bin/sh", new[] { shPath, (string)obj });
+            pro.StartInfo = new System.Diagnostics.ProcessStartInfo("/bin/sh", QuoteArgument(shPath) + " " + QuoteArgument((string)obj));
             pro.StartInfo.UseShellExecute = false;
             pro.StartInfo.RedirectStandardInput = true;
             pro.StartInfo.RedirectStandardOutput = true;
@@ -497,6 +498,15 @@ namespace DRATEREX.OverSea
             pro.Start();
             pro.WaitForExit();
             pro.Close();
+        }
+
+        /// <summary>
+        /// 引擎的运行库只收字符串形式的参数：给参数加引号，转义其中的引号，以及引号前和结尾的反斜杠
+        /// </summary>
+        static string QuoteArgument(string arg)
+        {
+            arg = Regex.Replace(arg, @"(\\*)""", "$1$1\\\"");
+            return "\"" + Regex.Replace(arg, @"(\\+)$", "$1$1") + "\"";
         }
 
         public static bool IsChinese(char c)

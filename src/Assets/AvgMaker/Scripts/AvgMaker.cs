@@ -115,6 +115,7 @@ namespace DRATEREX.Avg
             }
 
             SaveData();
+            CurSelectedNode = null;
             RefreshStoryNodeList();
         }
 

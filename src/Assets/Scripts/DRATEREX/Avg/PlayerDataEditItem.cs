@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,7 +25,7 @@ namespace DRATEREX.Avg
             if (data.isFloat)
             {
                 valueInput.contentType = InputField.ContentType.DecimalNumber;
-                valueInput.text = data.floatValue.ToString();
+                valueInput.text = data.floatValue.ToString(CultureInfo.InvariantCulture);
             }
             else
             {
@@ -46,7 +47,11 @@ namespace DRATEREX.Avg
         {
             if (data.isFloat)
             {
-                data.floatValue = float.Parse(valueInput.text);
+                if (float.TryParse(valueInput.text, NumberStyles.Float, CultureInfo.InvariantCulture, out float floatValue))
+                {
+                    data.floatValue = floatValue;
+                }
+                valueInput.text = data.floatValue.ToString(CultureInfo.InvariantCulture);
                 return;
             }
             data.strValue = valueInput.text;

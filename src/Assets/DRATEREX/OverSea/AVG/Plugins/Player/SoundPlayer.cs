@@ -38,6 +38,10 @@ namespace DRATEREX.OverSea
             audioSource_one_shot.mute = mute;
             audioSource_traceable_prefab.mute = mute;
             audioSource_bgm.mute = mute;
+            for (int i = 0; i < soundDataList.Count; i++)
+            {
+                soundDataList[i].audioSource.mute = mute;
+            }
         }
 
         /// <summary>  
