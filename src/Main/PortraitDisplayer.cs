@@ -102,8 +102,7 @@ namespace DRATEREX.Avg
                         image.SetData(tex);
                         SetDirection(image, newData);
                     }));
-                    float halfTime2 = tweenTime / 2;
-                    s.Append(cg.DOFade(finalShowAlpha, halfTime2).OnComplete(() =>
+                    s.Append(cg.DOFade(finalShowAlpha, halfTime).OnComplete(() =>
                     {
                         cg.alpha = 1;
                     }));

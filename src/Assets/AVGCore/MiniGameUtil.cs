@@ -411,7 +411,7 @@ namespace DRATEREX.OverSea
                 dic.Add(key, new List<T2>());
             }
             list = dic[key];
-            if (!list.Contains(value) | allowRepeat)
+            if (!list.Contains(value) || allowRepeat)
             {
                 list.Add(value);
             }
@@ -443,18 +443,18 @@ namespace DRATEREX.OverSea
                 return addStr;
             }
             string output = input;
-            int num2 = 1;
+            int number = 1;
             if (input.Length > 0 && char.IsDigit(input[input.Length - 1]))
             {
-                int num = input.Length - 1;
-                while (num >= 0 && char.IsDigit(input[num]))
+                int index = input.Length - 1;
+                while (index >= 0 && char.IsDigit(input[index]))
                 {
-                    num--;
+                    index--;
                 }
-                if (num < input.Length - 1 && int.TryParse(input.Substring(num + 1), out num2))
+                if (index < input.Length - 1 && int.TryParse(input.Substring(index + 1), out number))
                 {
-                    num2++;
-                    output = input.Substring(0, num + 1) + num2.ToString();
+                    number++;
+                    output = input.Substring(0, index + 1) + number.ToString();
                 }
             }
             if (output == input)

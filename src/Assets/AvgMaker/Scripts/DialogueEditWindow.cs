@@ -104,9 +104,9 @@ namespace DRATEREX.Avg
             }
 
             backgroundView.SetData(AssetUtil.LoadBackground(data.dialogueData.backgroundData.path));
-            var e = AssetUtil.LoadBackground(data.dialogueData.foregroundData.path);
-            foregroundView.SetData(e);
-            foregroundView.Target.color = e == null ? MiniGameUtil.AlphaWhite : Color.white;
+            var foregroundTexture = AssetUtil.LoadBackground(data.dialogueData.foregroundData.path);
+            foregroundView.SetData(foregroundTexture);
+            foregroundView.Target.color = foregroundTexture == null ? MiniGameUtil.AlphaWhite : Color.white;
         }
 
         private void OnRoleNamePosCenter(bool isOn)

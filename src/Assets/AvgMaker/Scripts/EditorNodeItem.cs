@@ -99,8 +99,7 @@ namespace DRATEREX.Avg
             }
             else
             {
-                string debugLog = "undefined! ";
-                Debug.LogError(debugLog + data?.storyNodeData?.type);
+                Debug.LogError("undefined! " + data?.storyNodeData?.type);
             }
         }
     }

@@ -151,14 +151,14 @@ namespace DRATEREX.Avg
 
         private void RefreshList(bool isFloat)
         {
-            var listFloat = isFloat ? floatDataList : stringDataList;
+            var listData = isFloat ? floatDataList : stringDataList;
             var listItem = isFloat ? floatDataItemList : stringDataItemList;
             var listParent = isFloat ? floatDataListContainer : stringDataListContainer;
-            MiniGameUtil.RefreshRendererList(listFloat.Count, playerDataItemPrefab, ref listItem);
+            MiniGameUtil.RefreshRendererList(listData.Count, playerDataItemPrefab, ref listItem);
             for (int i = 0; i < listItem.Count; i++)
             {
                 PlayerDataEditItem playerDataEditItem = listItem[i];
-                PlayerDataEditData editData = listFloat[i];
+                PlayerDataEditData editData = listData[i];
                 editData.index = i;
                 playerDataEditItem.SetData(editData);
                 playerDataEditItem.transform.SetParent(listParent);

@@ -89,10 +89,10 @@ namespace DRATEREX.OverSea
             tweenerHolder.SetTimeScale(timeScale);
             foreach (MonoBehaviour tar in timeControllerTargetList)
             {
-                ITimeScaleControlable tar1 = tar as ITimeScaleControlable;
-                if (tar1 != null)
+                ITimeScaleControlable controlable = tar as ITimeScaleControlable;
+                if (controlable != null)
                 {
-                    tar1.SetTimeScale(timeScale);
+                    controlable.SetTimeScale(timeScale);
                 }
             }
             skeletonGraphicList.ForEach((tar) =>
